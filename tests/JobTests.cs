@@ -128,14 +128,15 @@ public class JobTests
         Assert.Equal("100", Game.Text("Score Text"));
         Assert.True(Game.Find<HandManager>().IsSmashing);
         Assert.Equal(State.Hit, Game.Robot);
-        Game.Find<SmashManager>().OnWordCorrect();
-        Assert.Equal("100", Game.Text("Score Text"));
         Game.Wait(0.4f);
         Assert.Equal(1.9f, Game.HandY, 1);
         Assert.Equal("smashed", product.GetComponent<SpriteRenderer>().sprite.name);
         Game.Wait(1f);
         Assert.Equal(3.5f, Game.HandY, 3);
         Assert.Contains("sound: hit", Game.Output.ToString());
+        Game.Find<SmashManager>().OnWordCorrect();
+        Assert.False(Game.Find<HandManager>().IsSmashing);
+        Assert.Equal("100", Game.Text("Score Text"));
     }
 
     [Fact]

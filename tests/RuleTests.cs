@@ -54,6 +54,10 @@ public class RuleTests
         feed.RegisterCorrect();
         feed.RegisterCorrect();
         Assert.Equal(1.5f, feed.Speed);
+        feed.RegisterWrong();
+        feed.RegisterCorrect();
+        feed.RegisterWrong();
+        Assert.Equal(1.5f, feed.Speed);
     }
 
     [Fact]
