@@ -79,7 +79,7 @@ namespace UnityEngine
         }
 
         /// <summary>The live components of type T on objects active in the hierarchy, optionally by object name.</summary>
-        public static IEnumerable<T> FindAll<T>(string name = null) =>
+        public static List<T> FindAll<T>(string name = null) =>
             objects.Where(o => o.activeInHierarchy && (name == null || o.name == name)).SelectMany(o => o.components.OfType<T>()).ToList();
 
         public static T Find<T>(string name = null) => FindAll<T>(name).FirstOrDefault();
@@ -269,7 +269,7 @@ namespace UnityEngine
         // and OnTriggerExit2D when they stop, sent to the scripts of both objects.
         private static void Triggers()
         {
-            List<Collider2D> colliders = FindAll<Collider2D>().ToList();
+            List<Collider2D> colliders = FindAll<Collider2D>();
             var touching = new HashSet<(Collider2D, Collider2D)>();
             for (int i = 0; i < colliders.Count; i++)
                 for (int j = i + 1; j < colliders.Count; j++)
