@@ -71,7 +71,8 @@ namespace UnityEngine
                 if (!timer.owner.destroyed) timer.act();
             }
 
-            foreach (GameObject go in _doomed.ToList()) Kill(go);
+            // What an OnDestroy destroys goes in the same pass.
+            for (int i = 0; i < _doomed.Count; i++) Kill(_doomed[i]);
             _doomed.Clear();
             while (_loads.Count > 0) LoadNow(_loads.Dequeue());
             Input.inputString = "";
