@@ -3,7 +3,7 @@
 //   /wait S    runs S seconds of frames of 0.02 s
 //   /esc       one frame with Escape pressed
 //   /start /gameplay /credits /comic /quit /next /restart /menu    click that button of the scene
-//   any other line: its characters are typed in one frame
+//   any other line: its characters are typed in one frame, \b in it as a backspace
 using System;
 using System.Globalization;
 using System.Linq;
@@ -43,7 +43,7 @@ while (!Host.QuitRequested && (line = Console.ReadLine()) != null)
     }
     else
     {
-        Step(line);
+        Step(line.Replace("\\b", "\b"));
     }
     if (!Host.QuitRequested) Show();
 }
