@@ -15,7 +15,7 @@ public class ClickButton : MonoBehaviour
 
 public static class Scenes
 {
-    public static readonly string[] Words = { "BOX", "LAMP", "TEDDY", "KETTLE", "BLENDER", "UMBRELLA", "TELEPHONE" };
+    private static readonly string[] Words = { "BOX", "LAMP", "TEDDY", "KETTLE", "BLENDER", "UMBRELLA", "TELEPHONE" };
 
     public static void Register()
     {

@@ -35,7 +35,6 @@ namespace UnityEngine
     public sealed class GameObject : Object
     {
         internal readonly List<Component> components = new List<Component>();
-        private bool _activeSelf = true;
 
         public GameObject(string name, params Type[] components)
         {
@@ -50,12 +49,12 @@ namespace UnityEngine
 
         public Transform transform { get; }
         public string tag { get; set; } = "Untagged";
-        public bool activeSelf => _activeSelf;
-        public bool activeInHierarchy => !destroyed && _activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeSelf { get; private set; } = true;
+        public bool activeInHierarchy => !destroyed && activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
-            _activeSelf = value;
+            activeSelf = value;
             Host.Refresh(this);
         }
 
