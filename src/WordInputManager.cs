@@ -144,7 +144,7 @@ public class WordInputManager : MonoBehaviour
         if (_currentIndex >= _slots.Count)
             return;
 
-        _slots[_currentIndex].text = letter.ToString().ToUpperInvariant();
+        _slots[_currentIndex].text = ignoreCase ? letter.ToString().ToUpperInvariant() : letter.ToString();
         _currentIndex++;
 
         onLetterTyped?.Invoke();
