@@ -116,8 +116,8 @@ public class RobotReaction : MonoBehaviour
         TrackEntry hitEntry = SetGroup(_hitPart, newState == RobotState.Hit, loop: false, restartIfAlreadyOn: true, timeScale: hitTimeScale);
 
         // repeat if needed
-        bool errorLoopOnce = errorRepeats > 1;
-        TrackEntry errorEntry = SetGroup(_errorPart, newState == RobotState.Error, loop: errorLoopOnce, restartIfAlreadyOn: true, timeScale: errorTimeScale); // loop via repeat when errorRepeats > 1
+        bool errorLoops = errorRepeats > 1;
+        TrackEntry errorEntry = SetGroup(_errorPart, newState == RobotState.Error, loop: errorLoops, restartIfAlreadyOn: true, timeScale: errorTimeScale); // loop via repeat when errorRepeats > 1
 
         if (newState == RobotState.Hit)
         {
